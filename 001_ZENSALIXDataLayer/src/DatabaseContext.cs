@@ -1,3 +1,4 @@
+using System;
 using Microsoft.EntityFrameworkCore;
 
 namespace ZENSALIX_DataLayer
@@ -13,6 +14,26 @@ namespace ZENSALIX_DataLayer
         public DatabaseContext(DbContextOptions<DatabaseContext> options): base(options)
         {
             
+        }
+
+        public DatabaseContext()
+        {
+        }
+
+        public DbSet<StudentFeesPayment> StudentFeesPayment { get; set; }
+
+        public DbSet<Payment> Payment { get; set; }
+
+        public DbSet<PaymentTransaction> PaymentTransactions { get; set; }
+
+        protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
+        {
+            // Without options handed in, the connection string is the one 003 reads from the
+            // environment.
+            if (!optionsBuilder.IsConfigured)
+            {
+                optionsBuilder.UseSqlServer(Environment.GetEnvironmentVariable("ConnectionStrings__DatabaseConnection"));
+            }
         }
     }
 }
