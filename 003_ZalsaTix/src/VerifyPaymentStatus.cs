@@ -24,8 +24,8 @@ namespace ZalsaTix
         public async Task RunAsync()
         {
             // Both ID lists are materialized before any update, so SaveChanges during the loops
-            // never changes which orders are checked. A null OrderStatus is excluded by SQL's
-            // comparison with "Success".
+            // never changes which orders are checked. EF Core's null semantics keep a null
+            // OrderStatus in, as it is not "Success".
             var orderIdsFromStudentFeesPayment = _context.StudentFeesPayment.Where(r => (r.CreatedDate >= DateTime.Now.AddDays(-7)) && r.OrderStatus != "Success").Select(p => p.OrderId).ToList();
 
             var orderIdsFromPayment = _context.Payment.Where(r => (r.CreatedDate >= DateTime.Now.AddDays(-7)) && r.OrderStatus != "Success").Select(p => p.OrderId).ToList();
