@@ -37,7 +37,7 @@ namespace ZalsaTix
             string key = "<WORKING_KEY>";
             string accessCode = "<ACCESS_CODE>";
             //Service URL to check Order Status
-            string statusEnquiryCCAvenueUrl = "https://logintest.ccavenue.com/apis/servlet/DoWebTrans";
+            string statusEnquiryCCAvenueUrl = Environment.GetEnvironmentVariable("CCAvenue__StatusEnquiryUrl") ?? "https://logintest.ccavenue.com/apis/servlet/DoWebTrans";
             
             string enquiryUrl = $"{statusEnquiryCCAvenueUrl}?request_type=JSON&command=orderStatusTracker";
             
