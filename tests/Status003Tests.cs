@@ -37,7 +37,7 @@ namespace ZalsaTix.Tests
                 context.SaveChanges();
             }
 
-            var host = Z003::ZalsaTix.Program.CreateHostBuilder(new string[0]).Build();
+            using var host = Z003::ZalsaTix.Program.CreateHostBuilder(new string[0]).Build();
             await host.Services.GetRequiredService<VerifyPaymentStatus>().RunAsync();
 
             using (var context = new DatabaseContext())
