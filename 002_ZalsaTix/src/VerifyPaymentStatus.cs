@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
+using System.Web;
 
 namespace ZalsaTix
 {
@@ -51,14 +52,15 @@ namespace ZalsaTix
             // GET request.
             string postUrl = $"{enquiryUrl}&access_code={accessCode}&enc_request={encRequestText}";
 
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             HttpResponseMessage response = await client.GetAsync(postUrl);
             string responseString = await response.Content.ReadAsStringAsync();
             
             string orderJsonStatus = null;
             if (responseString.Contains("enc_response"))
             {
-                var paymentResponse = JsonSerializer.Deserialize<ResponseJson>(responseString);
+                // The reply is form-encoded, such as "status=0&enc_response=ABC123".
+                var paymentResponse = new ResponseJson { enc_response = HttpUtility.ParseQueryString(responseString)["enc_response"] };
                 string roResponse = paymentResponse.enc_response.ToString();
                 string urlDecode = ccaCrypto.Decrypt(roResponse, key);
                 

@@ -1,6 +1,6 @@
 // Stand-in for the CCAvenue payment gateway's status enquiry (/apis/servlet/DoWebTrans), which
 // these machines cannot reach. It is a billing stand-in: it answers every order as unpaid
-// ("Awaited"), on loopback only.
+// ("Awaited"), on loopback only, in the gateway's form-encoded reply "status=0&enc_response=...".
 // Start: dotnet run --project stubs/Gateway -- [prefix, default http://127.0.0.1:5080/] [working key]
 using System;
 using System.Net;
@@ -58,7 +58,6 @@ namespace Gateway
                 return;
             }
             var query = context.Request.QueryString;
-            bool version12 = query["version"] == "1.2";
             var crypto = new CCACrypto();
             string orderNumber = null;
             string error;
@@ -75,12 +74,12 @@ namespace Gateway
             string body;
             if (error != null)
             {
-                body = version12 ? "status=1&enc_response=" + error : JsonSerializer.Serialize(new { status = 1, error });
+                body = "status=1&enc_response=" + error;
             }
             else
             {
                 string reply = crypto.Encrypt(JsonSerializer.Serialize(new { Order_No = orderNumber, Order_Status = "Awaited" }), workingKey);
-                body = version12 ? "status=0&enc_response=" + reply : JsonSerializer.Serialize(new { status = 0, enc_response = reply });
+                body = "status=0&enc_response=" + reply;
             }
             Console.WriteLine($"Order '{orderNumber}': {error ?? "Awaited"}");
 
