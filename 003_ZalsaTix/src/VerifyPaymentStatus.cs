@@ -32,15 +32,13 @@ namespace ZalsaTix
 
             foreach (var orderId in orderIdsFromStudentFeesPayment)
             {
-                var studentFeesPaymentOrderId = orderId;
-
-                string status = await CallCCAvenueAPI(studentFeesPaymentOrderId);
+                string status = await CallCCAvenueAPI(orderId);
 
                 // An empty result means the call, the decryption or the parsing failed; the order
                 // stays unchanged and is retried on the next run while it is within seven days.
                 if (!string.IsNullOrEmpty(status))
                 {
-                    UpdateDatabase(_context, studentFeesPaymentOrderId, status);
+                    UpdateDatabase(_context, orderId, status);
                 }
             }
 
@@ -48,11 +46,10 @@ namespace ZalsaTix
             // UpdateDatabase writes to both tables each time.
             foreach (var orderId in orderIdsFromPayment)
             {
-                var studentFeesPaymentOrderId = orderId;
-                string status = await CallCCAvenueAPI(studentFeesPaymentOrderId);
+                string status = await CallCCAvenueAPI(orderId);
                 if (!string.IsNullOrEmpty(status))
                 {
-                    UpdateDatabase(_context, studentFeesPaymentOrderId, status);
+                    UpdateDatabase(_context, orderId, status);
                 }
             }
         }
