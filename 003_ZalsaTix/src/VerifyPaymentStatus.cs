@@ -15,9 +15,9 @@ namespace ZalsaTix
         private readonly DatabaseContext _context;
         private readonly IConfiguration _configuration;
 
-        public VerifyPaymentStatus(DatabaseContext DatabaseContext, IConfiguration configuration)
+        public VerifyPaymentStatus(DatabaseContext context, IConfiguration configuration)
         {
-            _context = DatabaseContext;
+            _context = context;
             _configuration = configuration;
         }
 
