@@ -50,10 +50,10 @@ namespace ZalsaTix
             string encRequestText = ccaCrypto.Encrypt(encryptPostData, key);
             // The encrypted request, access code and command all travel in the query string of a
             // GET request.
-            string postUrl = $"{enquiryUrl}&access_code={accessCode}&enc_request={encRequestText}";
+            string requestUrl = $"{enquiryUrl}&access_code={accessCode}&enc_request={encRequestText}";
 
             using HttpClient client = new HttpClient();
-            HttpResponseMessage response = await client.GetAsync(postUrl);
+            HttpResponseMessage response = await client.GetAsync(requestUrl);
             string responseString = await response.Content.ReadAsStringAsync();
             
             string orderJsonStatus = null;
@@ -61,13 +61,12 @@ namespace ZalsaTix
             {
                 // The reply is form-encoded, such as "status=0&enc_response=ABC123".
                 var paymentResponse = new ResponseJson { enc_response = HttpUtility.ParseQueryString(responseString)["enc_response"] };
-                string roResponse = paymentResponse.enc_response.ToString();
-                string urlDecode = ccaCrypto.Decrypt(roResponse, key);
+                string decryptedResponse = ccaCrypto.Decrypt(paymentResponse.enc_response, key);
                 
-                IsHexString(urlDecode);
-                if (urlDecode.Contains("Status"))
+                IsHexString(decryptedResponse);
+                if (decryptedResponse.Contains("Status"))
                 {
-                    var statusResponse = JsonSerializer.Deserialize<StatusJson>(urlDecode);
+                    var statusResponse = JsonSerializer.Deserialize<StatusJson>(decryptedResponse);
                     // Round-tripping through StatusJson keeps only the fields that type declares.
                     orderJsonStatus = JsonSerializer.Serialize(statusResponse);
                     return orderJsonStatus;
